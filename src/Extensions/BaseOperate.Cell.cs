@@ -1,0 +1,9 @@
+using Aspose.Cells;
+
+namespace Pritanex.AI.Extensions
+{
+    internal static partial class BaseOperate
+	{
+
+	} 
+}
