@@ -147,17 +147,17 @@ public class Constants
 					properties = new
 					{
 						range = new { type = "string", description = "Cell range in A1 notation (e.g., 'A1', 'B2:D10')" },
-						fontName = new { type = "string", description = "Font family name (e.g., Calibri, Arial, Times New Roman)" },
+						font_name = new { type = "string", description = "Font family name (e.g., Calibri, Arial, Times New Roman)" },
 						bold = new { type = "boolean", description = "Make text bold" },
 						italic = new { type = "boolean", description = "Make text italic" },
 						underline = new { type = "boolean", description = "Underline text" },
-						fontSize = new { type = "integer", description = "Font size in points" },
-						fontColor = new { type = "string", description = "Font/text color" },
-						fillColor = new { type = "string", description = "Background/fill color" },
-						numberFormat = new { type = "string", description = "Number/date format string" },
-						horizontalAlignment = new { type = "string", description = "Horizontal alignment: left, center, right" },
-						verticalAlignment = new { type = "string", description = "Vertical alignment: top, center, bottom" },
-						wrapText = new { type = "boolean", description = "Enable text wrapping" }
+						font_size = new { type = "integer", description = "Font size in points" },
+						font_color = new { type = "string", description = "Font/text color" },
+						fill_color = new { type = "string", description = "Background/fill color" },
+						number_format = new { type = "string", description = "Number/date format string" },
+						horizontal_align = new { type = "string", description = "Horizontal alignment: left, center, right" },
+						vertical_align = new { type = "string", description = "Vertical alignment: top, center, bottom" },
+						wrap_text = new { type = "boolean", description = "Enable text wrapping" }
 					},
 					required = new[] { "range" }
 				}
@@ -177,7 +177,7 @@ public class Constants
 					{
 						columns = new { type = "string", description = "Column(s) to adjust (e.g., A, B:D, A,C,E)" },
 						width = new { type = "number", description = "Width in pixels" },
-						autoFit = new { type = "boolean", description = "Auto-fit width to content" }
+						auto_fit = new { type = "boolean", description = "Auto-fit width to content" }
 					},
 					required = new[] { "columns" }
 				}
@@ -197,7 +197,7 @@ public class Constants
 					{
 						rows = new { type = "string", description = "Row number(s) (e.g., '1', '2:5', '1,3,5')" },
 						height = new { type = "number", description = "Height in pixels" },
-						autoFit = new { type = "boolean", description = "Auto-fit height to content" }
+						auto_fit = new { type = "boolean", description = "Auto-fit height to content" }
 					},
 					required = new[] { "rows" }
 				}
@@ -291,8 +291,8 @@ public class Constants
 					properties = new
 					{
 						range = new { type = "string", description = "Cell range in A1 notation" },
-						borderType = new { type = "string", description = "Border type: all, outline, top, bottom, left, right" },
-						lineStyle = new { type = "string", description = "Line style: thin, medium, thick, dashed, dotted" },
+						border_type = new { type = "string", description = "Border type: all, outline, top, bottom, left, right" },
+						line_style = new { type = "string", description = "Line style: thin, medium, thick, dashed, dotted" },
 						color = new { type = "string", description = "Border color (hex code or name)" }
 					},
 					required = new[] { "range" }

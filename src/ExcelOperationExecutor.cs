@@ -146,6 +146,10 @@ public class ExcelOperationExecutor
 				ClearFormatting(worksheet, operation.Range!);
 				break;
 
+			case ExcelOperationType.CopyRange:
+				CopyRange(worksheet, operation.SourceRange!, operation.TargetRange!);
+				break;
+
 			default:
 				throw new NotSupportedException($"Operation type {operation.Type} not implemented");
 		}
@@ -522,6 +526,15 @@ public class ExcelOperationExecutor
 			var targetRange = ParseRange(worksheet, rangeStr);
 			targetRange.ApplyStyle(style, flag);
 		}
+	}
+
+	/// <summary>
+	/// Copies cells with their formats
+	/// </summary>
+	private void CopyRange(Worksheet worksheet, string sourceRange, string targetRange)
+	{
+		// The source keeps its size; the copy starts at the top-left cell of the target.
+		ParseRange(worksheet, targetRange).Copy(ParseRange(worksheet, sourceRange));
 	}
 
 	/// <summary>

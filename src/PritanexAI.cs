@@ -30,10 +30,11 @@ namespace Pritanex.AI
         /// <param name="aPIUrl">The API Url</param>
         public PritanexAI(string aPIKey, string aPIUrl)
         {
-            // This constructor stores only APIUrl and sets IsFullUrl to false. The request methods
-            // in this class post to APIFullUrl, which this overload leaves unset.
+            // This constructor sets IsFullUrl to false. The request methods in this class post to
+            // APIFullUrl, so the URL is stored there as well as in APIUrl.
             APIKey = aPIKey;
             APIUrl = aPIUrl;
+            APIFullUrl = aPIUrl;
             IsFullUrl = false;
             try
             {

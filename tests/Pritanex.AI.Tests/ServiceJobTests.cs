@@ -1,0 +1,55 @@
+namespace Pritanex.AI.Tests;
+
+[Collection("service")]
+public class ServiceJobTests(ServiceFixture service)
+{
+	private static readonly string Sales = ServiceFixture.Write("sales.csv", new[] { "Item,Qty,Price", "Pen,3,1.5", "Book,5,12", "Lamp,2,30" });
+
+	[Fact]
+	public async Task SpreadsheetSummary_ThroughTheKeyAndUrlConstructor_WritesTheAnswer()
+	{
+		var writer = new StringWriter();
+
+		await new PritanexAI("key", service.Url).SpreadsheetSummary(Sales, writer);
+
+		Assert.Equal("3 rows, 3 columns: Item, Qty, Price\nQty: sum 10, average 3.33\nPrice: sum 43.5, average 14.5", writer.ToString());
+	}
+
+	[Fact]
+	public async Task SpreadsheetQuestion_AnswersOnTheColumnItNames()
+	{
+		var answer = await new PritanexAI("key", true, service.Url).SpreadsheetQuestion(Sales, "What is the total Price?");
+
+		Assert.Equal("3 rows, 3 columns: Item, Qty, Price\nPrice: sum 43.5, average 14.5", answer);
+	}
+
+	[Fact]
+	public async Task GetExcelFormula_WritesAFormula()
+	{
+		var writer = new StringWriter();
+
+		await new PritanexAI("key", true, service.Url).GetExcelFormula(Sales, "What is the average Qty?", writer);
+
+		Assert.Equal("=AVERAGE(B2:B4)", writer.ToString());
+	}
+
+	[Fact]
+	public async Task AnAnswerCutOffByLength_IsAskedAgainWithTheSheetCutTo10By10()
+	{
+		var rows = new[] { "Name,Value,Note" }.Concat(Enumerable.Range(1, 300).Select(row => $"Row {row},{row},some text"));
+		var file = ServiceFixture.Write("long.csv", rows);
+
+		var answer = await new PritanexAI("key", service.Url).SpreadsheetSummary(file);
+
+		Assert.Equal("9 rows, 3 columns: Name, Value, Note\nValue: sum 45, average 5", answer);
+	}
+
+	[Fact]
+	public async Task AProtectedFile_IsReadWithItsPasswordAndGivesNullWithAWrongOne()
+	{
+		var ai = new PritanexAI("key", service.Url);
+
+		Assert.Null(await ai.SpreadsheetQuestion(ServiceFixture.Data("protected.xlsx"), "Total?", "wrong"));
+		Assert.Equal("=SUM(B2:B4)", await ai.GetExcelFormula(ServiceFixture.Data("protected.xlsx"), "Total?", "secret"));
+	}
+}
