@@ -138,10 +138,13 @@ namespace Aspose.Cells
 				};
 			if (all || flag.WrapText)
 				target.Alignment.WrapText = IsTextWrapped;
+			// An indent takes a left or right alignment, as in Excel; a left one where there is neither.
+			if ((all || flag.Indent) && IndentLevel > 0 && target.Alignment.Horizontal != XLAlignmentHorizontalValues.Right)
+				target.Alignment.Horizontal = XLAlignmentHorizontalValues.Left;
 			if (all || flag.Indent)
 				target.Alignment.Indent = IndentLevel;
 			if (all || flag.Rotation)
-				target.Alignment.TextRotation = RotationAngle >= 0 ? RotationAngle : 90 - RotationAngle;
+				target.Alignment.TextRotation = RotationAngle;
 			foreach (var edge in Enum.GetValues<BorderType>())
 			{
 				if (!(all || flag.Borders) || !(borders.TryGetValue(edge, out var border) || all))
