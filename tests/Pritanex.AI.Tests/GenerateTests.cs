@@ -1,5 +1,3 @@
-using Aspose.Cells;
-using Aspose.Cells.Utility;
 using ClosedXML.Excel;
 
 namespace Pritanex.AI.Tests;
@@ -22,20 +20,16 @@ public class GenerateTests(ServiceFixture service)
 	}
 
 	[Fact]
-	public void ImportData_LaysArraysOutAsTablesWithOrWithoutTheirTitle()
+	public async Task BuildSpreadsheet_LaysTheArrayOfAnObjectOutAsATableWithoutItsTitle()
 	{
+		var output = Path.Combine(ServiceFixture.Folder, "generated-orders.xlsx");
 		const string json = """{"Orders":[{"Id":1,"Paid":true,"Note":null},{"Id":2.5,"Extra":"x","Paid":false}]}""";
-		var titled = new Workbook().Worksheets[0].Cells;
-		var untitled = new Workbook().Worksheets[0].Cells;
 
-		JsonUtility.ImportData(json, titled, 0, 0, new JsonLayoutOptions { ArrayAsTable = true });
-		JsonUtility.ImportData(json, untitled, 1, 1, new JsonLayoutOptions { ArrayAsTable = true, IgnoreTitle = true });
+		await new PritanexAI("key", service.Url).BuildSpreadsheet(output, $"generate_json value='{json}'");
 
-		Assert.Equal("Orders", titled[0, 0].Value);
-		Assert.Equal(("Id", "Paid", "Note", "Extra"), (titled[1, 0].Value, titled[1, 1].Value, titled[1, 2].Value, titled[1, 3].Value));
-		Assert.Equal((1.0, true, null, null), (titled[2, 0].Value, titled[2, 1].Value, titled[2, 2].Value, titled[2, 3].Value));
-		Assert.Equal((2.5, false, null, "x"), (titled[3, 0].Value, titled[3, 1].Value, titled[3, 2].Value, titled[3, 3].Value));
-		Assert.Equal(("Id", 2.5, "x"), (untitled[1, 1].Value, untitled[3, 1].Value, untitled[3, 4].Value));
-		Assert.Null(untitled[4, 1].Value);
+		using var saved = new XLWorkbook(output);
+		var rows = saved.Worksheet(1).RangeUsed()!.Rows().Select(row => row.Cells(1, 4).Select(cell => cell.Value.ToString()));
+		Assert.Equal(new[] { "Id Paid Note Extra", "1 TRUE  ", "2.5 FALSE  x" }, rows.Select(row => string.Join(" ", row)));
+		Assert.Equal((XLDataType.Number, XLDataType.Boolean, XLDataType.Blank), (saved.Worksheet(1).Cell("A2").DataType, saved.Worksheet(1).Cell("B2").DataType, saved.Worksheet(1).Cell("C2").DataType));
 	}
 }

@@ -14,10 +14,7 @@ public sealed class ServiceFixture : IDisposable
 
 	public ServiceFixture()
 	{
-		var listener = new TcpListener(IPAddress.Loopback, 0);
-		listener.Start();
-		var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-		listener.Stop();
+		var port = FreePort();
 		Url = $"http://127.0.0.1:{port}/v1/chat/completions";
 		var start = new ProcessStartInfo("dotnet", $"ChatService.dll --urls http://127.0.0.1:{port} --max-chars 2000")
 		{
@@ -41,6 +38,15 @@ public sealed class ServiceFixture : IDisposable
 	}
 
 	public string Url { get; }
+
+	public static int FreePort()
+	{
+		var listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+		listener.Stop();
+		return port;
+	}
 
 	public static string Folder { get; } = Directory.CreateTempSubdirectory("pritanex-tests").FullName;
 

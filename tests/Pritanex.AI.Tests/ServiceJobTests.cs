@@ -1,3 +1,6 @@
+using System.Net;
+using System.Text.Json;
+
 namespace Pritanex.AI.Tests;
 
 [Collection("service")]
@@ -51,5 +54,23 @@ public class ServiceJobTests(ServiceFixture service)
 
 		Assert.Null(await ai.SpreadsheetQuestion(ServiceFixture.Data("protected.xlsx"), "Total?", "wrong"));
 		Assert.Equal("=SUM(B2:B4)", await ai.GetExcelFormula(ServiceFixture.Data("protected.xlsx"), "Total?", "secret"));
+	}
+
+	[Fact]
+	public async Task EachRequest_NamesTheConfiguredModel()
+	{
+		var url = $"http://127.0.0.1:{ServiceFixture.FreePort()}/";
+		using var listener = new HttpListener();
+		listener.Prefixes.Add(url);
+		listener.Start();
+
+		var summary = new PritanexAI("key", url).SpreadsheetSummary(Sales);
+		var context = await listener.GetContextAsync();
+		using var request = await JsonDocument.ParseAsync(context.Request.InputStream);
+		context.Response.OutputStream.Write("""{"choices":[{"message":{"content":"ok"},"finish_reason":"stop"}]}"""u8);
+		context.Response.Close();
+
+		Assert.Equal("ok", await summary);
+		Assert.Equal("recommended", request.RootElement.GetProperty("model").GetString());
 	}
 }
