@@ -29,6 +29,9 @@ app.MapPost("/v1/chat/completions", async (HttpContext context) =>
 	var finishReason = toolCalls != null ? "tool_calls" : length > maxChars ? "length" : "stop";
 	if (finishReason == "length")
 		answer = answer![..Math.Min(answer!.Length, 20)];
+	var message = new Dictionary<string, object?> { ["role"] = "assistant", ["content"] = answer };
+	if (toolCalls != null)
+		message["tool_calls"] = toolCalls;
 
 	return Results.Json(new
 	{
@@ -40,11 +43,11 @@ app.MapPost("/v1/chat/completions", async (HttpContext context) =>
 			new
 			{
 				index = 0,
-				message = new { role = "assistant", content = answer, tool_calls = toolCalls },
+				message,
 				finish_reason = finishReason
 			}
 		}
-	}, new JsonSerializerOptions { DefaultIgnoreCondition = System.Text.Json.Serialization.JsonIgnoreCondition.Never });
+	});
 });
 
 app.Run();
