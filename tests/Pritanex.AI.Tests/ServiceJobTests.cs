@@ -65,7 +65,7 @@ public class ServiceJobTests(ServiceFixture service)
 		listener.Start();
 
 		var summary = new PritanexAI("key", url).SpreadsheetSummary(Sales);
-		var context = await listener.GetContextAsync();
+		var context = await listener.GetContextAsync().WaitAsync(TimeSpan.FromSeconds(10));
 		using var request = await JsonDocument.ParseAsync(context.Request.InputStream);
 		context.Response.OutputStream.Write("""{"choices":[{"message":{"content":"ok"},"finish_reason":"stop"}]}"""u8);
 		context.Response.Close();
