@@ -57,7 +57,6 @@ namespace Aspose.Cells
 
 		public string Formula
 		{
-			get => cell.HasFormula ? "=" + cell.FormulaA1 : null;
 			set => cell.FormulaA1 = value.StartsWith('=') ? value.Substring(1) : value;
 		}
 

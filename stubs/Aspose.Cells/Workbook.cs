@@ -131,9 +131,10 @@ namespace Aspose.Cells
 					WriteText(stream, string.Concat(csv.Select(line => line + "\r\n")));
 					break;
 				case SaveFormat.Markdown:
-					var rows = ActiveRows().Select(row => "| " + string.Join(" | ", row.Select(text => text.Replace("|", "\\|"))) + " |").ToList();
+					var table = ActiveRows().ToList();
+					var rows = table.Select(row => "| " + string.Join(" | ", row.Select(text => text.Replace("|", "\\|"))) + " |").ToList();
 					if (rows.Count > 0)
-						rows.Insert(1, "|" + string.Concat(Enumerable.Repeat(" --- |", ActiveRows().First().Length)));
+						rows.Insert(1, "|" + string.Concat(Enumerable.Repeat(" --- |", table[0].Length)));
 					WriteText(stream, string.Concat(rows.Select(line => line + "\n")));
 					break;
 				case SaveFormat.Pdf:
@@ -350,7 +351,6 @@ namespace Aspose.Cells
 
 		public bool PrintHeadings
 		{
-			get => sheet.PageSetup.ShowRowAndColumnHeadings;
 			set => sheet.PageSetup.ShowRowAndColumnHeadings = value;
 		}
 
