@@ -38,7 +38,8 @@ switch (args[2])
 	case "save":
 		var name = Path.GetFileNameWithoutExtension(file);
 		ai.SaveWorkBook("Example", "Saved", name, await ai.CreateAWorkbook(File.OpenRead(file)), args[4]);
-		Console.Write($"Saved {Path.Combine(AppContext.BaseDirectory, "Example", "Saved", name + "." + args[4])}");
+		var saved = Path.Combine(AppContext.BaseDirectory, "Example", "Saved", name + "." + args[4]);
+		Console.Write(File.Exists(saved) ? $"Saved {saved}" : $"Could not save {saved}");
 		break;
 	default:
 		Console.Error.WriteLine($"Unknown command {args[2]}");

@@ -736,15 +736,13 @@ namespace Pritanex.AI
                     var key_inner = this.APIKey;
                     var httpClient_inner = new HttpClient();
                     httpClient_inner.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", key_inner);
-                    // The retry prompt uses the question-answer wording rather than the formula
-                    // wording of the first request.
                     StringContent content_inner = new StringContent(JsonSerializer.Serialize(new
                     {
                         model = Configuration.Model.ToString().ToLower(),
                         messages = new[]
                         {
                         new { role = "system", content = "You are an Excel specialist. You must analyse the csv file and give the answer related to excel." },
-                        new { role ="user",content = @"Answer this question using the following CSV content: " + question + ". The CSV content is: " + contents_inner}
+                        new { role ="user",content = @"Get Excel formula for this question: " + question + ". The CSV content is: " + contents_inner}
                     }
                     }), Encoding.UTF8, "application/json");
 
@@ -821,14 +819,13 @@ namespace Pritanex.AI
                     var key_inner = this.APIKey;
                     var httpClient_inner = new HttpClient();
                     httpClient_inner.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", key_inner);
-                    // The retry prompt uses the question-answer wording, unlike the first request.
                     StringContent content_inner = new StringContent(JsonSerializer.Serialize(new
                     {
                         model = Configuration.Model.ToString().ToLower(),
                         messages = new[]
                         {
                         new { role = "system", content = "You are an Excel specialist. You must analyse the csv file and give the answer related to excel." },
-                        new { role ="user",content = @"Answer this question using the following CSV content: " + question + ". The CSV content is: " + contents_inner}
+                        new { role ="user",content = @"Get Excel formula for this question: " + question + ". The CSV content is: " + contents_inner}
                     }
                     }), Encoding.UTF8, "application/json");
 

@@ -48,6 +48,18 @@ public class ServiceJobTests(ServiceFixture service)
 	}
 
 	[Fact]
+	public async Task AFormulaCutOffByLength_IsAskedForAgainAsAFormula()
+	{
+		var rows = new[] { "Name,Value,Note" }.Concat(Enumerable.Range(1, 300).Select(row => $"Row {row},{row},some text"));
+		var file = ServiceFixture.Write("long-formula.csv", rows);
+		var writer = new StringWriter();
+
+		await new PritanexAI("key", service.Url).GetExcelFormula(file, "max of Value", writer);
+
+		Assert.Equal("=MAX(B2:B10)", writer.ToString());
+	}
+
+	[Fact]
 	public async Task AProtectedFile_IsReadWithItsPasswordAndGivesNullWithAWrongOne()
 	{
 		var ai = new PritanexAI("key", service.Url);
