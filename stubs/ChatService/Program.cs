@@ -7,6 +7,7 @@
 using System.Globalization;
 using System.Text;
 using System.Text.Json;
+using Microsoft.VisualBasic.FileIO;
 
 var app = WebApplication.Create(args);
 var maxChars = app.Configuration.GetValue("max-chars", 8000);
@@ -166,30 +167,15 @@ static string ColumnLetter(int column) => column < 26 ? ((char)('A' + column)).T
 
 static List<List<string>> ReadCsv(string csv)
 {
+	// TextFieldParser skips blank lines; a row of empty fields is skipped here.
+	using var parser = new TextFieldParser(new StringReader(csv)) { TrimWhiteSpace = false };
+	parser.SetDelimiters(",");
 	var rows = new List<List<string>>();
-	var row = new List<string>();
-	var field = new StringBuilder();
-	var quoted = false;
-	for (var i = 0; i <= csv.Length; i++)
+	while (!parser.EndOfData)
 	{
-		var c = i < csv.Length ? csv[i] : '\n';
-		if (quoted && c == '"' && i + 1 < csv.Length && csv[i + 1] == '"')
-			field.Append(csv[++i]);
-		else if (c == '"')
-			quoted = !quoted;
-		else if (quoted || (c != ',' && c != '\n' && c != '\r'))
-			field.Append(c);
-		else if (c != '\r')
-		{
-			row.Add(field.ToString());
-			field.Clear();
-			if (c == '\n')
-			{
-				if (row.Any(value => value != ""))
-					rows.Add(row);
-				row = new List<string>();
-			}
-		}
+		var row = parser.ReadFields()!;
+		if (row.Any(value => value != ""))
+			rows.Add(row.ToList());
 	}
 	return rows;
 }

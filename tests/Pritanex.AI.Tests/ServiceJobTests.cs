@@ -7,6 +7,7 @@ namespace Pritanex.AI.Tests;
 public class ServiceJobTests(ServiceFixture service)
 {
 	private static readonly string Sales = ServiceFixture.Write("sales.csv", new[] { "Item,Qty,Price", "Pen,3,1.5", "Book,5,12", "Lamp,2,30" });
+	private static readonly string Long = ServiceFixture.Write("long.csv", new[] { "Name,Value,Note" }.Concat(Enumerable.Range(1, 300).Select(row => $"Row {row},{row},some text")));
 
 	[Fact]
 	public async Task SpreadsheetSummary_ThroughTheKeyAndUrlConstructor_WritesTheAnswer()
@@ -39,10 +40,7 @@ public class ServiceJobTests(ServiceFixture service)
 	[Fact]
 	public async Task AnAnswerCutOffByLength_IsAskedAgainWithTheSheetCutTo10By10()
 	{
-		var rows = new[] { "Name,Value,Note" }.Concat(Enumerable.Range(1, 300).Select(row => $"Row {row},{row},some text"));
-		var file = ServiceFixture.Write("long.csv", rows);
-
-		var answer = await new PritanexAI("key", service.Url).SpreadsheetSummary(file);
+		var answer = await new PritanexAI("key", service.Url).SpreadsheetSummary(Long);
 
 		Assert.Equal("9 rows, 3 columns: Name, Value, Note\nValue: sum 45, average 5", answer);
 	}
@@ -50,11 +48,9 @@ public class ServiceJobTests(ServiceFixture service)
 	[Fact]
 	public async Task AFormulaCutOffByLength_IsAskedForAgainAsAFormula()
 	{
-		var rows = new[] { "Name,Value,Note" }.Concat(Enumerable.Range(1, 300).Select(row => $"Row {row},{row},some text"));
-		var file = ServiceFixture.Write("long-formula.csv", rows);
 		var writer = new StringWriter();
 
-		await new PritanexAI("key", service.Url).GetExcelFormula(file, "max of Value", writer);
+		await new PritanexAI("key", service.Url).GetExcelFormula(Long, "max of Value", writer);
 
 		Assert.Equal("=MAX(B2:B10)", writer.ToString());
 	}
