@@ -37,9 +37,16 @@ switch (args[2])
 		break;
 	case "save":
 		var name = Path.GetFileNameWithoutExtension(file);
-		ai.SaveWorkBook("Example", "Saved", name, await ai.CreateAWorkbook(File.OpenRead(file)), args[4]);
 		var saved = Path.Combine(AppContext.BaseDirectory, "Example", "Saved", name + "." + args[4]);
-		Console.Write(File.Exists(saved) ? $"Saved {saved}" : $"Could not save {saved}");
+		try
+		{
+			await ai.SaveWorkBook("Example", "Saved", name, await ai.CreateAWorkbook(File.OpenRead(file)), args[4]);
+			Console.Write($"Saved {saved}");
+		}
+		catch (Exception error)
+		{
+			Console.Write($"Could not save {saved}: {error.Message}");
+		}
 		break;
 	default:
 		Console.Error.WriteLine($"Unknown command {args[2]}");

@@ -168,9 +168,10 @@ public class ExcelOperationExecutor
 			
 			if (value != null)
 			{
-				// Only the top-left cell of each range gets the value, written as text from
-				// ToString. A null value writes nothing.
-				targetRange[0, 0].PutValue(value.ToString());
+				// Only the top-left cell of each range gets the value. Its text is converted, so
+				// "42" or 42 is stored as a number and "true" as a boolean. A null value writes
+				// nothing.
+				targetRange[0, 0].PutValue(value.ToString(), true);
 			}
 		}
 	}
@@ -505,8 +506,8 @@ public class ExcelOperationExecutor
 		foreach (var rangeStr in ranges)
 		{
 			var targetRange = ParseRange(worksheet, rangeStr);
-			// Clear removes formatting as well as content.
-			targetRange.Clear();
+			// Only values and formulas are removed; the cells keep their formatting.
+			targetRange.ClearContents();
 		}
 	}
 
@@ -575,13 +576,13 @@ public class ExcelOperationExecutor
 			return worksheet.Cells.CreateRange("A1");
 
 		// Handle entire column notation like "C:C"
-		if (Regex.IsMatch(a1Notation, @"^[A-Z]+:[A-Z]+$"))
+		if (Regex.IsMatch(a1Notation, @"^[A-Z]+:[A-Z]+$", RegexOptions.IgnoreCase))
 		{
 			var parts = a1Notation.Split(':');
 			var startCol = ColumnLetterToIndex(parts[0]);
 			var endCol = ColumnLetterToIndex(parts[1]);
 			// The range covers rows 0 through MaxDataRow. A sheet with no data gives MaxDataRow
-			// -1, so the row count is 0. Only uppercase letters match this branch.
+			// -1, so the row count is 0. Letters match in either case.
 			return worksheet.Cells.CreateRange(0, startCol, worksheet.Cells.MaxDataRow + 1, endCol - startCol + 1);
 		}
 

@@ -42,7 +42,9 @@ public class FunctionCallOperationMapper
                 {
                     Type = ExcelOperationType.SetCellValue,
                     Range = GetJsonString(parameters, "range"),
-                    Value = GetJsonString(parameters, "value")
+                    // A number or boolean, though the schema asks for a string, is kept as its text.
+                    Value = parameters.TryGetProperty("value", out var value) && value.ValueKind is JsonValueKind.Number or JsonValueKind.True or JsonValueKind.False
+                        ? value.GetRawText() : GetJsonString(parameters, "value")
                 },
                 "set_cell_style" => new ExcelOperation
                 {

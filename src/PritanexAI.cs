@@ -134,7 +134,7 @@ namespace Pritanex.AI
         /// <param name="workbook">The workbook instance to save.</param>
         /// <param name="format">The file format (e.g., "pdf", "csv", "md").</param>
         /// <param name="SaveFileOptions">Optional save file options.</param>
-        public async void SaveWorkBook(string appName, string folderName, string fileName, Workbook workbook, string format, Dictionary<string, string>? SaveFileOptions = null)
+        public async Task SaveWorkBook(string appName, string folderName, string fileName, Workbook workbook, string format, Dictionary<string, string>? SaveFileOptions = null)
         {
             // Files are written beneath the folder that holds this assembly, not beneath the
             // working directory. For example, appName "App", folderName "Out", fileName "r" and
@@ -154,7 +154,7 @@ namespace Pritanex.AI
             Directory.CreateDirectory(appDataPath);
             // The converted stream is rewound before copying so the whole output is written no
             // matter where Convert left its position.
-            Stream stream = workbook.Convert(format, SaveFileOptions);
+            using Stream stream = workbook.Convert(format, SaveFileOptions);
             // File.Create overwrites an existing file of the same name.
             using (FileStream fileStream = File.Create(Path.Combine(appDataPath, fileLocation)))
             {
@@ -299,7 +299,8 @@ namespace Pritanex.AI
                 Cells cells = worksheet.Cells;
 
                 // Truncate rows
-                int totalRows = cells.MaxDisplayRange.RowCount;
+                // An empty worksheet has no display range, and nothing to cut.
+                int totalRows = cells.MaxDisplayRange?.RowCount ?? 0;
                 // Rows are zero-based, so deletion starts at index maxRows, the first row past the
                 // limit. For example, 25 rows with maxRows 10 deletes 15 rows from index 10,
                 // leaving indices 0 to 9.
@@ -312,7 +313,7 @@ namespace Pritanex.AI
                 }
 
                 // Truncate columns
-                int totalCols = cells.MaxDisplayRange.ColumnCount;
+                int totalCols = cells.MaxDisplayRange?.ColumnCount ?? 0;
                 if (totalCols > maxCols)
                 {
                     // For example, 14 columns with maxCols 10 deletes 4 columns starting at index
@@ -335,7 +336,7 @@ namespace Pritanex.AI
         public async Task SpreadsheetSummary(string filePath, TextWriter writer, string? password = null)
         {
             // Open file as a stream.
-            Stream stream = new FileStream(filePath, FileMode.Open, FileAccess.Read);
+            using Stream stream = new FileStream(filePath, FileMode.Open, FileAccess.Read);
             //Create a workbook
             Workbook workbook = await CreateAWorkbook(stream, password);
             // When the file cannot be loaded, nothing is written to the writer and no request is
@@ -432,7 +433,7 @@ namespace Pritanex.AI
         {
 
             // Open file as a stream.
-            Stream stream = new FileStream(filePath, FileMode.Open, FileAccess.Read);
+            using Stream stream = new FileStream(filePath, FileMode.Open, FileAccess.Read);
             //Create a workbook
             Workbook workbook = await CreateAWorkbook(stream, password);
             // This returns null when the file cannot be loaded.
@@ -516,7 +517,7 @@ namespace Pritanex.AI
         {
 
             // Open file as a stream.
-            Stream stream = new FileStream(filePath, FileMode.Open, FileAccess.Read);
+            using Stream stream = new FileStream(filePath, FileMode.Open, FileAccess.Read);
             //Create a workbook
             Workbook workbook = await CreateAWorkbook(stream, password);
             // The question is embedded in the prompt as plain text, without escaping, beyond the
@@ -599,7 +600,7 @@ namespace Pritanex.AI
         public async Task SpreadsheetQuestion(string filePath, string question, TextWriter writer, string? password = null)
         {
             // Open file as a stream.
-            Stream stream = new FileStream(filePath, FileMode.Open, FileAccess.Read);
+            using Stream stream = new FileStream(filePath, FileMode.Open, FileAccess.Read);
             //Create a workbook
             Workbook workbook = await CreateAWorkbook(stream, password);
             // When loading fails, the writer receives nothing.
@@ -685,7 +686,7 @@ namespace Pritanex.AI
         {
 
             // Open file as a stream.
-            Stream stream = new FileStream(filePath, FileMode.Open, FileAccess.Read);
+            using Stream stream = new FileStream(filePath, FileMode.Open, FileAccess.Read);
             //Create a workbook
             Workbook workbook = await CreateAWorkbook(stream, password);
             // This returns null when the workbook could not be loaded.
@@ -767,7 +768,7 @@ namespace Pritanex.AI
         public async Task GetExcelFormula(string filePath, string question, TextWriter writer, string? password = null)
         {
             // Open file as a stream.
-            Stream stream = new FileStream(filePath, FileMode.Open, FileAccess.Read);
+            using Stream stream = new FileStream(filePath, FileMode.Open, FileAccess.Read);
             //Create a workbook
             Workbook workbook = await CreateAWorkbook(stream, password);
             // When loading fails, nothing is written.
@@ -853,7 +854,7 @@ namespace Pritanex.AI
         public async Task BuildSpreadsheet(string filePath, string outputFilePath, string request, string? password = null)
         {
             // Open file as a stream.
-            Stream stream = new FileStream(filePath, FileMode.Open, FileAccess.Read);
+            using Stream stream = new FileStream(filePath, FileMode.Open, FileAccess.Read);
             //Create a workbook
             Workbook workbook = await CreateAWorkbook(stream, password);
             // When the input cannot be loaded, no output file is created.
@@ -918,12 +919,14 @@ namespace Pritanex.AI
                 }
                 else
                 {
-                    //Truncate the file down
-                    PritanexAI.TruncateWorkbook(ref workbook, 10, 10);
+                    //Truncate a copy of the file down, so the edits still apply to the whole sheet
+                    var truncated = new Workbook();
+                    truncated.Copy(workbook);
+                    PritanexAI.TruncateWorkbook(ref truncated, 10, 10);
 
                     var memStream_inner = new MemoryStream();
                     TxtSaveOptions options_inner = new TxtSaveOptions(SaveFormat.Csv);
-                    workbook.Save(memStream_inner, options_inner);
+                    truncated.Save(memStream_inner, options_inner);
                     memStream_inner.Position = 0;
                     var contents_inner = new StreamReader(memStream_inner, Encoding.UTF8).ReadToEnd();
 
@@ -953,7 +956,7 @@ namespace Pritanex.AI
                     var operations = await functionCallOperationMapper.PlanOperationsAsync(response_plaintext_inner);
                     var excelOperationExecutor = new Pritanex.AI.ExcelOperationExecutor();
                     excelOperationExecutor.ApplyOperations(workbook, operations);
-                    // The saved file is the truncated workbook with the planned edits applied.
+                    // The saved file is the whole workbook with the planned edits applied.
                     workbook.Save(outputFilePath);
                 }
             }//End if statement
@@ -1052,8 +1055,10 @@ namespace Pritanex.AI
             var response = await httpClient.PostAsync(generateSXLMURL, content);
             var response_json = await response.Content.ReadAsStringAsync();
 
-            // This is null unless the service called generate_json with a "value" argument.
-            var json_response = ExtractJsonContentFromAgentResponse(response_json);
+            // This is null unless the service called generate_json with a "value" argument; the
+            // service's answer then says why, and nothing is imported or saved.
+            var json_response = ExtractJsonContentFromAgentResponse(response_json)
+                ?? throw new InvalidOperationException("The service gave no generate_json tool call: " + response_json);
             //Creat excel file using provided json
             Worksheet worksheet = workbook.Worksheets[0];
             // Top-level arrays are laid out as tables, and no title row is written above the

@@ -16,7 +16,7 @@ namespace Pritanex.AI.Extensions
 
 			// The stream is read from its current position, and the action runs on the loaded
 			// workbook before conversion, so edits made by the action appear in the output.
-			var oWorkbook = new Workbook(stream, loadFormat.ToLoadOptions(loadOptions));
+			using var oWorkbook = new Workbook(stream, loadFormat.ToLoadOptions(loadOptions));
 			action(oWorkbook);
 
 			return oWorkbook.Convert(saveFormat, saveOptions);
@@ -29,7 +29,7 @@ namespace Pritanex.AI.Extensions
 		internal static T ExecuteWorkbookAction<T>(this Stream stream, Func<Workbook, T> action,
 			string loadFormat, IDictionary<string, string> loadOptions)
 		{
-			var oWorkbook = new Workbook(stream, loadFormat.ToLoadOptions(loadOptions));
+			using var oWorkbook = new Workbook(stream, loadFormat.ToLoadOptions(loadOptions));
 			var result = action(oWorkbook);
 			return result;
 

@@ -37,7 +37,7 @@ namespace Pritanex.AI.Extensions
 			{"bmp",         LoadFormat.Image        },
 			{"png",         LoadFormat.Image        },
 			{"jpg",         LoadFormat.Image        },
-			{"jepg",        LoadFormat.Image        },
+			{"jpeg",        LoadFormat.Image        },
 			{"tif",         LoadFormat.Image        },
 			{"tiff",        LoadFormat.Image        },
 			{"emf",         LoadFormat.Image        },

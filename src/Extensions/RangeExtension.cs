@@ -22,14 +22,16 @@ namespace Pritanex.AI.Extensions
 			if (saveFormat.IsImageFormat())
 			{
 				var imgOptions = new ImageOrPrintOptions();
+				// The image type follows the format, unless the options name one.
+				imgOptions.ImageType = saveFormat.ToImageType();
 				imgOptions.SetProperties(exportOptions);
-				// Headings and print area are set after the renderer is built. Whether the
-				// renderer sees them depends on when Aspose paginates.
-				var imgRender = new SheetRender(range.Worksheet,imgOptions);
+				// Headings and print area are set before the renderer is built, so that it
+				// paginates the range alone.
 				// This changes the caller's worksheet page setup, and it stays changed after the
 				// export.
 				range.Worksheet.PageSetup.PrintHeadings=true;
 				range.Worksheet.PageSetup.PrintArea = cellArea;
+				var imgRender = new SheetRender(range.Worksheet,imgOptions);
 				if (saveFormat== SaveFormat.Tiff)
 				{
 					imgOptions.ImageType= Aspose.Cells.Drawing.ImageType.Tiff;
@@ -96,12 +98,11 @@ namespace Pritanex.AI.Extensions
 
 			var index = range.IndexOf(':');
 
-			// This rejects a trailing colon. When there is no colon at all, index is -1 and the
-			// whole string becomes the end part.
+			// This rejects a trailing colon, and the check below a leading or missing one.
 			if (len == index + 1)
 				throw new Exception("Cell area exception!");
 
-			if(index == 0)
+			if(index <= 0)
 				throw new Exception("Cell area exception!");
 			var start = range[index + 1];
 			if(char.IsDigit(start))

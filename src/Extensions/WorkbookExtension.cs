@@ -154,10 +154,12 @@ namespace Pritanex.AI.Extensions
 						m.Position = 0;
 						// Bitmaps are decoded only on Windows, because System.Drawing image
 						// support is Windows-only. Elsewhere the list stays empty and Max throws.
+						// A bitmap read from a stream needs it open while it is drawn, so a copy is
+						// kept, and this stream is disposed at the end of the block.
 						if (isWindows)
 						{
-							Bitmap img = new Bitmap(m);
-							bitmaps.Add(img);
+							using Bitmap img = new Bitmap(m);
+							bitmaps.Add(new Bitmap(img));
 						}
 					}
 				}
@@ -168,7 +170,7 @@ namespace Pritanex.AI.Extensions
 				var maxWidth = bitmaps.Max(img => img.Width);
 
 				// 创建拼接后的图像
-				var combinedImage = new Bitmap(maxWidth, totalHeight);
+				using var combinedImage = new Bitmap(maxWidth, totalHeight);
 				using (Graphics g = Graphics.FromImage(combinedImage))
 				{
 					g.Clear(Color.White); // 设置背景为白色
@@ -179,6 +181,7 @@ namespace Pritanex.AI.Extensions
 						yOffset += bmp.Height;
 					}
 				}
+				bitmaps.ForEach(bmp => bmp.Dispose());
 
 				// 创建MemoryStream以返回拼接后的图像
 				var memoryStream = new MemoryStream();

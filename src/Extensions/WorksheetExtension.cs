@@ -45,20 +45,22 @@ namespace Pritanex.AI.Extensions
             if (FormatExtension.IsImageFormat(_exportFormat))
             {
                 ImageOrPrintOptions options = new ImageOrPrintOptions();
+                // The image type follows the format, unless the options name one.
+                options.ImageType = FormatExtension.ToImageType(_exportFormat);
                 BaseOperate.SetProperties(options, exportOptions);
 
                 // can only output one page
-                SheetRender sr = new SheetRender(worksheet, options);
-                // Tiff is rendered as one multi-page image. Other image types write only page 0.
+                // Tiff is rendered as one multi-page image. Other image types write only page 0,
+                // which holds the whole sheet. Each renderer is built once its options are set.
                 if (_exportFormat == SaveFormat.Tiff)
                 {
                     options.ImageType = Aspose.Cells.Drawing.ImageType.Tiff;
-                    sr.ToTiff(stream);
+                    new SheetRender(worksheet, options).ToTiff(stream);
                 }
                 else
                 {
                     options.OnePagePerSheet = true;
-                    sr.ToImage(0, stream);
+                    new SheetRender(worksheet, options).ToImage(0, stream);
                 }
             }
             else
@@ -98,15 +100,18 @@ namespace Pritanex.AI.Extensions
             if (FormatExtension.IsImageFormat(_exportFormat))
             {
                 ImageOrPrintOptions options = new ImageOrPrintOptions();
+                // The image type follows the format, unless the options name one.
+                options.ImageType = FormatExtension.ToImageType(_exportFormat);
                 BaseOperate.SetProperties(options, exportOptions);
 
-                // just for cell area
-                SheetRender sr = new SheetRender(worksheet, options);
                 // These page setup changes are made on the caller's worksheet and stay there after
                 // the export returns.
                 worksheet.PageSetup.PrintHeadings = true;
                 // Only the cells in the given area are rendered, with row and column headings.
                 worksheet.PageSetup.PrintArea = cellArea;
+                // just for cell area
+                // The renderer is built after the print area is set, so that it paginates the area.
+                SheetRender sr = new SheetRender(worksheet, options);
 
                 // can only output one page
                 if (_exportFormat == SaveFormat.Tiff)

@@ -74,6 +74,20 @@ namespace Aspose.Cells
 				_ => Convert.ToDouble(value, CultureInfo.InvariantCulture)
 			};
 		}
+
+		/// <summary>
+		/// With isConverted, text that reads as a number (in the current culture) or a boolean is
+		/// stored as one.
+		/// </summary>
+		public void PutValue(string stringValue, bool isConverted)
+		{
+			if (isConverted && double.TryParse(stringValue, NumberStyles.Float, CultureInfo.CurrentCulture, out var number))
+				PutValue(number);
+			else if (isConverted && bool.TryParse(stringValue, out var flag))
+				PutValue(flag);
+			else
+				PutValue(stringValue);
+		}
 	}
 
 	public class Cells
@@ -183,9 +197,9 @@ namespace Aspose.Cells
 		}
 
 		/// <summary>
-		/// Clears values, formulas and formats.
+		/// Clears values and formulas; formats stay.
 		/// </summary>
-		public void Clear() => XL?.Clear();
+		public void ClearContents() => XL?.Clear(XLClearOptions.Contents);
 
 		/// <summary>
 		/// Copies the cells of source, with their formats, to the top-left cell of this range.

@@ -44,7 +44,7 @@ namespace Aspose.Cells
 		}
 	}
 
-	public class Workbook
+	public class Workbook : IDisposable
 	{
 		public Workbook()
 		{
@@ -65,6 +65,8 @@ namespace Aspose.Cells
 
 		internal XLWorkbook Book { get; }
 
+		public void Dispose() => Book.Dispose();
+
 		public WorksheetCollection Worksheets { get; }
 
 		public Style DefaultStyle { get; } = new Style();
@@ -74,13 +76,14 @@ namespace Aspose.Cells
 		public void CalculateFormula() => Book.RecalculateAllFormulas();
 
 		/// <summary>
-		/// Replaces every sheet of this workbook with a copy of the sheets of source.
+		/// Replaces every sheet of this workbook with a copy of the sheets of source; the same sheet
+		/// is active.
 		/// </summary>
 		public void Copy(Workbook source)
 		{
 			Book.Worksheets.ToList().ForEach(sheet => sheet.Delete());
 			foreach (var sheet in source.Book.Worksheets)
-				sheet.CopyTo(Book, sheet.Name);
+				sheet.CopyTo(Book, sheet.Name).SetTabActive(sheet.TabActive);
 		}
 
 		public void CopyTheme(Workbook source)

@@ -34,7 +34,7 @@ public class EditTests(ServiceFixture service)
 	}
 
 	[Fact]
-	public async Task AnEditCutOffByLength_IsAppliedToTheSheetCutTo10By10()
+	public async Task AnEditCutOffByLength_IsAskedForOnTheSheetCutTo10By10_AndAppliedToTheWholeSheet()
 	{
 		var rows = new[] { "Name,Value" }.Concat(Enumerable.Range(1, 300).Select(row => $"Row {row},{row}"));
 		var output = Path.Combine(ServiceFixture.Folder, "edit-long.xlsx");
@@ -43,7 +43,7 @@ public class EditTests(ServiceFixture service)
 
 		using var saved = new XLWorkbook(output);
 		Assert.Equal("Done", saved.Worksheet(1).Cell("C1").GetText());
-		Assert.Equal(10, saved.Worksheet(1).LastRowUsed()!.RowNumber());
+		Assert.Equal(301, saved.Worksheet(1).LastRowUsed()!.RowNumber());
 	}
 
 	private static string Response(params string[] toolCalls) =>

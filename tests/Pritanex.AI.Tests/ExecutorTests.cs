@@ -39,7 +39,9 @@ public class ExecutorTests
 			new ExcelOperation { Type = ExcelOperationType.SetBorder, Range = "A2:B3", Border = new BorderOptions { LineStyle = BorderType.Medium, Color = Color.Red } },
 			new ExcelOperation { Type = ExcelOperationType.CopyRange, SourceRange = "A1:B2", TargetRange = "G1" },
 			Op(ExcelOperationType.SetCellValue, "H5", "gone"),
+			new ExcelOperation { Type = ExcelOperationType.SetCellStyle, Range = "H5", Style = new CellStyleOptions { Bold = true } },
 			Op(ExcelOperationType.ClearContent, "H5"),
+			Op(ExcelOperationType.SetCellValue, "F3", "42"),
 			new ExcelOperation { Type = ExcelOperationType.SetCellStyle, Range = "A3", Style = new CellStyleOptions { Bold = true } },
 			Op(ExcelOperationType.ClearFormatting, "A3"));
 
@@ -77,7 +79,8 @@ public class ExecutorTests
 		Assert.Equal(XLBorderStyleValues.None, sheet.Cell("C3").Style.Border.LeftBorder);
 		Assert.Equal(("Item", "Pen", 3.0), (sheet.Cell("G1").GetText(), sheet.Cell("G2").GetText(), sheet.Cell("H2").GetDouble()));
 		Assert.True(sheet.Cell("G1").Style.Font.Bold);
-		Assert.True(sheet.Cell("H5").IsEmpty());
+		Assert.True(sheet.Cell("H5").IsEmpty() && sheet.Cell("H5").Style.Font.Bold);
+		Assert.Equal(42, sheet.Cell("F3").Value.GetNumber());
 		Assert.Equal("Book", sheet.Cell("A3").GetText());
 		Assert.False(sheet.Cell("A3").Style.Font.Bold);
 	}

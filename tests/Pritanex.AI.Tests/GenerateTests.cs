@@ -20,6 +20,17 @@ public class GenerateTests(ServiceFixture service)
 	}
 
 	[Fact]
+	public async Task BuildSpreadsheet_SaysWhatTheServiceAnsweredWhenItGivesNoJson()
+	{
+		var output = Path.Combine(ServiceFixture.Folder, "not-generated.xlsx");
+
+		var error = await Assert.ThrowsAsync<InvalidOperationException>(() => new PritanexAI("key", service.Url).BuildSpreadsheet(output, "a table of fruit"));
+
+		Assert.Contains("The request holds no CSV content.", error.Message);
+		Assert.False(File.Exists(output));
+	}
+
+	[Fact]
 	public async Task BuildSpreadsheet_LaysTheArrayOfAnObjectOutAsATableWithoutItsTitle()
 	{
 		var output = Path.Combine(ServiceFixture.Folder, "generated-orders.xlsx");

@@ -54,7 +54,8 @@ public class WorkbookTests(ServiceFixture service)
 		var folder = Path.Combine(Path.GetDirectoryName(typeof(PritanexAI).Assembly.Location)!, "Tests", "Saved");
 
 		foreach (var format in new[] { "csv", "md", "pdf", "xlsx" })
-			ai.SaveWorkBook("Tests", "Saved", "sheet", workbook!, format);
+			await ai.SaveWorkBook("Tests", "Saved", "sheet", workbook!, format);
+		await Assert.ThrowsAsync<NotSupportedException>(() => ai.SaveWorkBook("Tests", "Saved", "sheet", workbook!, "html"));
 
 		Assert.Equal("Item,Note\r\nPen,\"a, b\"\r\n", File.ReadAllText(Path.Combine(folder, "sheet.csv")));
 		Assert.Equal("| Item | Note |\n| --- | --- |\n| Pen | a, b |\n", File.ReadAllText(Path.Combine(folder, "sheet.md")));
