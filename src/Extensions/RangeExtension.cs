@@ -22,7 +22,7 @@ namespace Pritanex.AI.Extensions
 			if (saveFormat.IsImageFormat())
 			{
 				var imgOptions = new ImageOrPrintOptions();
-				// The image type follows the format, unless the options name one.
+				// The image type follows the format.
 				imgOptions.ImageType = saveFormat.ToImageType();
 				imgOptions.SetProperties(exportOptions);
 				// Headings and print area are set before the renderer is built, so that it

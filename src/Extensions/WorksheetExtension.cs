@@ -45,7 +45,7 @@ namespace Pritanex.AI.Extensions
             if (FormatExtension.IsImageFormat(_exportFormat))
             {
                 ImageOrPrintOptions options = new ImageOrPrintOptions();
-                // The image type follows the format, unless the options name one.
+                // The image type follows the format.
                 options.ImageType = FormatExtension.ToImageType(_exportFormat);
                 BaseOperate.SetProperties(options, exportOptions);
 
@@ -100,7 +100,7 @@ namespace Pritanex.AI.Extensions
             if (FormatExtension.IsImageFormat(_exportFormat))
             {
                 ImageOrPrintOptions options = new ImageOrPrintOptions();
-                // The image type follows the format, unless the options name one.
+                // The image type follows the format.
                 options.ImageType = FormatExtension.ToImageType(_exportFormat);
                 BaseOperate.SetProperties(options, exportOptions);
 
