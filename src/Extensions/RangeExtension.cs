@@ -13,7 +13,7 @@ namespace Pritanex.AI.Extensions
 		{
 			// The range is turned into A1 text, for example "B2:D5", which is reused as the print
 			// area and as the target of the copy.
-			var cellArea = range.ToCellAre();
+			var cellArea = range.ToCellArea();
 			var saveFormat = exportFormat.ToSaveFormat();
 
 			Stream stream = new MemoryStream();
@@ -114,7 +114,7 @@ namespace Pritanex.AI.Extensions
 			return cellArea;
 		}
 
-		internal static string ToCellAre(this Range range)
+		internal static string ToCellArea(this Range range)
 		{
 			var startName = CellsHelper.CellIndexToName(range.FirstRow, range.FirstColumn);
 			if (range.RowCount==1 && range.ColumnCount==1)
