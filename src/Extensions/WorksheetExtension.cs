@@ -39,20 +39,20 @@ namespace Pritanex.AI.Extensions
         {
             // The format name decides the path: image formats are rendered through SheetRender,
             // and all others are saved from a one-sheet workbook copy.
-            var _exportFormat = FormatExtension.ToSaveFormat(exportFormat);
+            var saveFormat = FormatExtension.ToSaveFormat(exportFormat);
             // The caller owns the returned stream and must dispose of it.
             Stream stream = new MemoryStream();
-            if (FormatExtension.IsImageFormat(_exportFormat))
+            if (FormatExtension.IsImageFormat(saveFormat))
             {
                 ImageOrPrintOptions options = new ImageOrPrintOptions();
                 // The image type follows the format.
-                options.ImageType = FormatExtension.ToImageType(_exportFormat);
+                options.ImageType = FormatExtension.ToImageType(saveFormat);
                 BaseOperate.SetProperties(options, exportOptions);
 
                 // can only output one page
                 // Tiff is rendered as one multi-page image. Other image types write only page 0,
                 // which holds the whole sheet. Each renderer is built once its options are set.
-                if (_exportFormat == SaveFormat.Tiff)
+                if (saveFormat == SaveFormat.Tiff)
                 {
                     options.ImageType = Aspose.Cells.Drawing.ImageType.Tiff;
                     new SheetRender(worksheet, options).ToTiff(stream);
@@ -65,7 +65,7 @@ namespace Pritanex.AI.Extensions
             }
             else
             {
-                var saveOptions = _exportFormat.ToSaveOption(exportOptions);
+                var saveOptions = saveFormat.ToSaveOption(exportOptions);
                 Workbook workbook = new Workbook();
                 // The theme and default style are copied before the sheet, so copied cells keep
                 // the source workbook's colours and base formatting.
@@ -77,7 +77,7 @@ namespace Pritanex.AI.Extensions
                 // When no save options are built from the export options, the format's default
                 // options are used.
                 if (saveOptions == null)
-                    workbook.Save(stream, _exportFormat);
+                    workbook.Save(stream, saveFormat);
                 else
                     workbook.Save(stream, saveOptions);
             }
@@ -95,13 +95,13 @@ namespace Pritanex.AI.Extensions
         /// <returns>format file stream</returns>
         internal static Stream ExportRange(this Worksheet worksheet, string cellArea, string exportFormat, IDictionary<string, string> exportOptions)
         {
-            var _exportFormat = FormatExtension.ToSaveFormat(exportFormat);
+            var saveFormat = FormatExtension.ToSaveFormat(exportFormat);
             Stream stream = new MemoryStream();
-            if (FormatExtension.IsImageFormat(_exportFormat))
+            if (FormatExtension.IsImageFormat(saveFormat))
             {
                 ImageOrPrintOptions options = new ImageOrPrintOptions();
                 // The image type follows the format.
-                options.ImageType = FormatExtension.ToImageType(_exportFormat);
+                options.ImageType = FormatExtension.ToImageType(saveFormat);
                 BaseOperate.SetProperties(options, exportOptions);
 
                 // These page setup changes are made on the caller's worksheet and stay there after
@@ -114,7 +114,7 @@ namespace Pritanex.AI.Extensions
                 SheetRender sr = new SheetRender(worksheet, options);
 
                 // can only output one page
-                if (_exportFormat == SaveFormat.Tiff)
+                if (saveFormat == SaveFormat.Tiff)
                 {
                     options.ImageType = Aspose.Cells.Drawing.ImageType.Tiff;
                     sr.ToTiff(stream);
@@ -124,7 +124,7 @@ namespace Pritanex.AI.Extensions
             }
             else
             {
-                var saveOptions = _exportFormat.ToSaveOption(exportOptions);
+                var saveOptions = saveFormat.ToSaveOption(exportOptions);
                 Workbook workbook = new Workbook();
                 workbook.CopyTheme(worksheet.Workbook);
                 workbook.DefaultStyle.Copy(worksheet.Workbook.DefaultStyle);
@@ -136,7 +136,7 @@ namespace Pritanex.AI.Extensions
                 sheet.Cells.CreateRange(cellArea).Copy(worksheet.Cells.CreateRange(cellArea));
 
                 if (saveOptions == null)
-                    workbook.Save(stream, _exportFormat);
+                    workbook.Save(stream, saveFormat);
                 else
                     workbook.Save(stream, saveOptions);
             }
@@ -154,17 +154,16 @@ namespace Pritanex.AI.Extensions
         /// <returns>Stream of the exported file</returns>
         internal static Stream ExportPage(this Worksheet worksheet, int pageIndex, string exportFormat, IDictionary<string, string> exportOptions)
         {
-            var rnage = string.Empty;
+            var range = string.Empty;
             // Page breaks are computed with default rendering options, not with the caller's
             // export options.
             var pageBreaks = worksheet.GetPrintingPageBreaks(new ImageOrPrintOptions());
-            // When pageIndex is past the last page, rnage stays empty and is passed on as the cell
+            // When pageIndex is past the last page, range stays empty and is passed on as the cell
             // area.
             if (pageBreaks.Length > pageIndex)
-                rnage = pageBreaks[pageIndex].ToRange();
+                range = pageBreaks[pageIndex].ToRange();
 
-            var _exportFormat = FormatExtension.ToSaveFormat(exportFormat);
-            return worksheet.ExportRange(rnage, exportFormat, exportOptions);
+            return worksheet.ExportRange(range, exportFormat, exportOptions);
         }
     }
 }
