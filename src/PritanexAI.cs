@@ -1006,7 +1006,7 @@ namespace Pritanex.AI
             Workbook workbook = new Workbook();
             //Create post request to AI
 
-            var generateSXLMURL = this.APIFullUrl;
+            var generateURL = this.APIFullUrl;
             var key = this.APIKey;
             var httpClient = new HttpClient();
             httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", key);
@@ -1052,7 +1052,7 @@ namespace Pritanex.AI
 
             // The HTTP status is not checked. A failed call yields a body without a matching tool
             // call.
-            var response = await httpClient.PostAsync(generateSXLMURL, content);
+            var response = await httpClient.PostAsync(generateURL, content);
             var response_json = await response.Content.ReadAsStringAsync();
 
             // This is null unless the service called generate_json with a "value" argument; the
