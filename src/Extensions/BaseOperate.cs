@@ -30,8 +30,7 @@ namespace Pritanex.AI.Extensions
 			string loadFormat, IDictionary<string, string> loadOptions)
 		{
 			using var oWorkbook = new Workbook(stream, loadFormat.ToLoadOptions(loadOptions));
-			var result = action(oWorkbook);
-			return result;
+			return action(oWorkbook);
 
 		}
 

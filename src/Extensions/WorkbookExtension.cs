@@ -113,12 +113,7 @@ namespace Pritanex.AI.Extensions
 				textBuilder.AppendLine();
 			}
 
-			var dataStream = new MemoryStream(Encoding.UTF8.GetBytes(textBuilder.ToString()))
-			{
-				Position = 0
-			};
-
-			return dataStream;
+			return new MemoryStream(Encoding.UTF8.GetBytes(textBuilder.ToString()));
 		}
 
 		internal static Stream Convert(this Workbook workbook,
