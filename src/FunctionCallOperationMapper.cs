@@ -128,9 +128,11 @@ public class FunctionCallOperationMapper
             Operations = operations,
             Description = $"Planned {operations.Count} operation(s) based on: {responseString}"
         };
-    }/// <summary>
-     /// Maps the tool calls of an LLM response to Excel operations
-     /// </summary>
+    }
+
+    /// <summary>
+    /// Maps the tool calls of an LLM response to Excel operations
+    /// </summary>
     public IReadOnlyList<ExcelOperation> MapResultToOperations(string responseString)
     {
         var operations = new List<ExcelOperation>();
