@@ -1,9 +1,0 @@
-using Aspose.Cells;
-
-namespace Pritanex.AI.Extensions
-{
-    internal static partial class BaseOperate
-	{
-
-	} 
-}
